@@ -1,0 +1,34 @@
+using System;
+using System.Collections.ObjectModel;
+using System.Linq;
+using System.Reactive.Linq;
+using WelneLio.Inventories;
+
+namespace WelneLio.ComponentModel
+{
+    /// <summary>
+    /// Detects changes to the order or set of Ids, ignoring collection events that leave the Id
+    /// sequence unchanged (for example replacing an item with one of the same Id).
+    /// </summary>
+    public static class IdentityNotifyChangedExtensions
+    {
+        /// <summary>
+        /// If the sequence of identities in the collection has changed, it raise notification.
+        /// </summary>
+        public static IObservable<Null> IdentityChanged<T>(this ObservableCollection<T> source)
+            where T : IIdentifiable
+        {
+            // Snapshot taken at call time, not on subscription, and shared across every subscriber
+            // of the returned sequence.
+            var prevIds = source.Select(x => x.Id).ToArray();
+            return source.CollectionChangedAsObservable()
+                .Where(_ =>
+                {
+                    var b = source.Select(x => x.Id).SequenceEqual(prevIds);
+                    if (!b) prevIds = source.Select(x => x.Id).ToArray();
+                    return !b;
+                })
+                .Select(_ => default(Null));
+        }
+    }
+}
