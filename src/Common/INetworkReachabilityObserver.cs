@@ -1,0 +1,9 @@
+using System;
+
+namespace WelneLio.Common
+{
+    public interface INetworkReachabilityObserver
+    {
+        IObservable<NetworkReachability> NetworkReachabilityChanged { get; }
+    }
+}

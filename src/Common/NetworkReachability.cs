@@ -1,0 +1,8 @@
+namespace WelneLio.Common
+{
+    public enum NetworkReachability
+    {
+        NotReachable,
+        Reachable
+    }
+}

@@ -1,0 +1,7 @@
+namespace WelneLio.ComponentModel
+{
+    public interface IIndexedContentModel
+    {
+        int Index { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace WelneLio.Inventories
+{
+    public interface IIdentifiable
+    {
+        string Id { get; }
+    }
+}

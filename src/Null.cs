@@ -1,0 +1,9 @@
+namespace WelneLio
+{
+    /// <summary>
+    /// A signal with no value, used as IObservable&lt;Null&gt;.
+    /// </summary>
+    public struct Null
+    {
+    }
+}
