@@ -57,6 +57,17 @@ namespace WelneLio.Tests
                 collection.Add(new Item { Id = "c" });
                 Assert.Equal(2, emitted);
             }
+
+            var identityChanged = collection.IdentityChanged();
+            var first = 0;
+            var second = 0;
+            using (identityChanged.Subscribe(_ => first++))
+            using (identityChanged.Subscribe(_ => second++))
+            {
+                collection.Move(0, 2);
+                Assert.Equal(1, first);
+                Assert.Equal(1, second);
+            }
         }
 
         [Fact]

@@ -18,17 +18,19 @@ namespace WelneLio.ComponentModel
         public static IObservable<Null> IdentityChanged<T>(this ObservableCollection<T> source)
             where T : IIdentifiable
         {
-            // Snapshot taken at call time, not on subscription, and shared across every subscriber
-            // of the returned sequence.
-            var prevIds = source.Select(x => x.Id).ToArray();
-            return source.CollectionChangedAsObservable()
-                .Where(_ =>
-                {
-                    var b = source.Select(x => x.Id).SequenceEqual(prevIds);
-                    if (!b) prevIds = source.Select(x => x.Id).ToArray();
-                    return !b;
-                })
-                .Select(_ => default(Null));
+            // Snapshot taken on subscription, one for each subscriber of the returned sequence.
+            return Observable.Defer(() =>
+            {
+                var prevIds = source.Select(x => x.Id).ToArray();
+                return source.CollectionChangedAsObservable()
+                    .Where(_ =>
+                    {
+                        var b = source.Select(x => x.Id).SequenceEqual(prevIds);
+                        if (!b) prevIds = source.Select(x => x.Id).ToArray();
+                        return !b;
+                    })
+                    .Select(_ => default(Null));
+            });
         }
     }
 }
