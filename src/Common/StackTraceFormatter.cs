@@ -250,17 +250,17 @@ namespace WelneLio.Common
         internal readonly struct StackTraceLine
         {
             [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-            private readonly string sa;
+            private readonly string _line;
 
             private readonly Span _method;
             private readonly Span _file;
             private readonly Span _lineNumber;
 
-            public string Line => sa;
+            public string Line => _line;
 
             public StackTraceLine(string line)
             {
-                sa = line;
+                _line = line;
                 _method = default;
                 _file = default;
                 _lineNumber = default;
@@ -268,7 +268,7 @@ namespace WelneLio.Common
 
             public StackTraceLine(string line, Span method, Span file)
             {
-                sa = line;
+                _line = line;
                 _method = method;
                 _file = file;
                 _lineNumber = default;
@@ -276,7 +276,7 @@ namespace WelneLio.Common
 
             public StackTraceLine(string line, Span method, Span file, Span lineNumber)
             {
-                sa = line;
+                _line = line;
                 _method = method;
                 _file = file;
                 _lineNumber = lineNumber;
