@@ -32,7 +32,7 @@ namespace WelneLio.UI.Converters
         /// <summary>
         /// Out-of-range text such as "4294967296" fails TryParse and yields 0 rather than wrapping.
         /// </summary>
-        public static uint ConvertBack(string target) => (uint)(uint.TryParse(target, out var v) ? v : default);
+        public static uint ConvertBack(string target) => uint.TryParse(target, out var v) ? v : default;
     }
 
     public static class Int64ToString
@@ -44,7 +44,7 @@ namespace WelneLio.UI.Converters
     public static class UInt64ToString
     {
         public static string Convert(ulong source) => source.ToString();
-        public static ulong ConvertBack(string target) => (ulong)(ulong.TryParse(target, out var v) ? v : default);
+        public static ulong ConvertBack(string target) => ulong.TryParse(target, out var v) ? v : default;
     }
 
     public static class SingleToString
