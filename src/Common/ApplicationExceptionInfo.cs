@@ -73,9 +73,9 @@ namespace WelneLio.Common
             {
                 // Every inner exception of an aggregate becomes its own leaf; the aggregate itself
                 // is never yielded as principal.
-                foreach (var i in ae.InnerExceptions)
+                foreach (var inner in ae.InnerExceptions)
                 {
-                    foreach (var e in Decompose(i, ms, st))
+                    foreach (var e in Decompose(inner, ms, st))
                     {
                         yield return e;
                     }

@@ -25,9 +25,9 @@ namespace WelneLio.ComponentModel
                 return source.CollectionChangedAsObservable()
                     .Where(_ =>
                     {
-                        var b = source.Select(x => x.Id).SequenceEqual(prevIds);
-                        if (!b) prevIds = source.Select(x => x.Id).ToArray();
-                        return !b;
+                        var unchanged = source.Select(x => x.Id).SequenceEqual(prevIds);
+                        if (!unchanged) prevIds = source.Select(x => x.Id).ToArray();
+                        return !unchanged;
                     })
                     .Select(_ => default(Null));
             });
